@@ -1,0 +1,14 @@
+namespace GameAnalyticsSDK
+{
+	/// <summary>
+	/// Values are implicit from 0, so Undefined is the default.
+	/// </summary>
+	public enum GAProgressionStatus
+	{
+		Undefined,
+		Start,
+		Complete,
+		Fail
+	}
+	
+}

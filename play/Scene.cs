@@ -150,6 +150,7 @@ public class Scene
     {
         var go = new GameObject(name) { tag = tag };
         go.transform.SetParent(parent.transform);
+        go.transform.localPosition = Vector3.zero;
         return go;
     }
 

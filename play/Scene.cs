@@ -69,6 +69,7 @@ public class Scene
         tuto.GetComponent<Animator>().AddEvent("Destroy", "DestroyAnimationEnd");
         var bomb = Child(prefabs, "Bomb");
         bomb.AddComponent<Collider2D>().radius = DotRadius;
+        bomb.AddComponent<Bomb>();
 
         s.dots = Child(root, "Dots").transform;
         s.game = Add<GameManager>(root, "GameManager");
@@ -212,7 +213,7 @@ public class Scene
         return FormattableString.Invariant($"[{string.Join(" ", panels)}] hud {score.text} best {Shown(best)}")
             + FormattableString.Invariant($" | end {endTitle.text} {endScore.text} best {Shown(endBest)} | menu best {Shown(menuBest)}")
             + FormattableString.Invariant($" | player x {p.x:0.00} scale {player.scale:0.00} {(player.alive ? "alive" : "dead")}")
-            + $" | dots {dots.Cast<Transform>().Count()}"
+            + $" | dots {dots.Cast<Transform>().Count(t => t.GetComponent<Dot>().Alive)}"
             + (game.lastBombSpawned != null ? FormattableString.Invariant($" | bomb {game.lastBombSpawned.position.x:0.0},{game.lastBombSpawned.position.y:0.0}") : "");
     }
 

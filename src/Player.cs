@@ -364,13 +364,13 @@ public class Player : MonoBehaviour
                     {
 						_newPos.x = GameManager.instance.screenXLimit.x;
 						_inputStartPos.x = _inputMovePos.x;
-						_startPos = transform.position;
+						_startPos.x = _newPos.x;
                     }
                     if (_newPos.x > GameManager.instance.screenXLimit.y)
                     {
 						_newPos.x = GameManager.instance.screenXLimit.y;
 						_inputStartPos.x = _inputMovePos.x;
-						_startPos = transform.position;
+						_startPos.x = _newPos.x;
                     }
 
 

@@ -360,13 +360,13 @@ public class GameManager : MonoBehaviour {
             _canvasAnimator.SetBool("end", true);
             // bestScore is already raised live by UpdateHudScore, so it is only written out here.
             PlayerPrefs.SetInt("BESTSCORE", bestScore);
-            HudManager.instance.UpdateEnd(_score);
+            HudManager.instance.UpdateEnd(TimeIsScore == true ? _chrono : _score);
         }
     }
 
     public void AddScore(float scoreAdded) {
         _score += scoreAdded;
-        HudManager.instance.UpdateHudScore(_score);
+        HudManager.instance.UpdateHudScore(TimeIsScore == true ? _chrono : _score);
     }
 
     IEnumerator SpawnTickCoroutine() {

@@ -17,12 +17,15 @@ public class Scene
     public Text score, best, endTitle, endScore, endBest, menuBest;
     public GameObject pausePanel, tutoToggle, menuBestContainer, endBestContainer;
     public Transform dots;
+    public particleAttractorLinear attractor;
+    public SpawerPosition spawner;
     private float _fingerX;
 
     // World sizes at scale 1: the player's body and detection radius, a dot's body.
     const float BodyRadius = 0.15f, DetectionRadius = 0.45f, DotRadius = 0.2f;
 
-    public static Scene Build()
+    /// <param name="configure">Sets fields before the scene wakes, as the editor would.</param>
+    public static Scene Build(Action<Scene> configure = null)
     {
         Engine.Reset();
         Screen.width = 1080;
@@ -43,6 +46,7 @@ public class Scene
         s.moveTuto = Add<Animator>(canvas, "MoveTuto");
         s.tapButton = Add<Button>(canvas, "TapButton");
         s.pauseButton = Add<Button>(canvas, "PauseButton");
+        s.pauseButton.interactable = false;
         s.pausePanel = Child(canvas, "PausePanel");
         s.pausePanel.SetActive(false);
         s.tutoToggle = Child(canvas, "TutoToggle");
@@ -59,7 +63,7 @@ public class Scene
             "_bestScoreEndText", s.endBest, "_bestScoreContainer", s.endBestContainer,
             "_menuBestScore", s.menuBest, "_menuBestContainer", s.menuBestContainer);
 
-        s.player = BuildPlayer(root, cam);
+        s.BuildPlayer(root, cam);
 
         var prefabs = Child(root, "Prefabs");
         prefabs.SetActive(false);
@@ -75,7 +79,7 @@ public class Scene
         s.game = Add<GameManager>(root, "GameManager");
         Set(s.game, "_cam", cam, "player", s.player, "_scrollSpeed", new Vector2(2, 4),
             "_playerScaleDecreaseSpeedCurve", new Vector2(0.1f, 0.3f), "_scaleSpeedCurve", new Vector2(1, 2),
-            "_spawner", Spawner(root, "Spawner", -2.2f, -1.1f, 0, 1.1f, 2.2f),
+            "_spawner", s.spawner = Spawner(root, "Spawner", -2.2f, -1.1f, 0, 1.1f, 2.2f),
             "_virusSpawner", Spawner(root, "VirusSpawner", -2.5f, -1.25f, 0, 1.25f, 2.5f),
             "_dotMinApperanceCurve", new Vector2(3, 5), "_dotMaxApperanceCurve", new Vector2(3, 8),
             "_virusMinApperanceCurve", new Vector2(1, 2), "_virusMaxApperanceCurve", new Vector2(1, 4),
@@ -87,16 +91,17 @@ public class Scene
             "_pauseButton", s.pauseButton, "_tutoToggle", s.tutoToggle,
             "_dotPrefab", dot, "_bombPrefab", bomb, "_dotTuto", tuto, "_dotContainer", s.dots);
 
+        configure?.Invoke(s);
         root.SetActive(true);
         s.Frame();
         return s;
     }
 
-    static Player BuildPlayer(GameObject root, Camera cam)
+    void BuildPlayer(GameObject root, Camera cam)
     {
         var go = Child(root, "Player");
         go.transform.position = new Vector3(0, -3.5f, 0);
-        var player = go.AddComponent<Player>();
+        player = go.AddComponent<Player>();
         var body = Child(go, "Body");
         Child(body, "BodyCollider", "Player").AddComponent<Collider2D>().radius = BodyRadius;
         Child(body, "Detection", "PlayerDetection").AddComponent<Collider2D>().radius = DetectionRadius;
@@ -108,13 +113,13 @@ public class Scene
         Set(stroke.gameObject.AddComponent<MeshRendererOrder>(), "_mesh", stroke, "_sortingOrder", 2);
         Add<Eye>(go, "Eye");
         var particles = Add<ParticleSystem>(go, "Particles");
+        attractor = particles.gameObject.AddComponent<particleAttractorLinear>();
         Set(player, "_animator", go.AddComponent<Animator>(), "_lerpDamp", 10f, "_dotTransform", body.transform,
             "_strokeTransform", stroke.transform, "_cam", cam,
             "_decScaleCurve", new AnimationCurve(new Keyframe(0, 0.2f), new Keyframe(1, 1)),
             "_limitBorder", limit.transform, "_dotBorderTransform", border.transform,
-            "_particleAttractor", particles.gameObject.AddComponent<particleAttractorLinear>(),
+            "_particleAttractor", attractor,
             "_deathParticleSystem", Add<ParticleSystem>(go, "DeathParticles"));
-        return player;
     }
 
     static GameObject DotPrefab(GameObject holder, string name)

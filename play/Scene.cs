@@ -213,7 +213,7 @@ public class Scene
 
     public string Describe()
     {
-        var panels = new[] { "menu", "hud", "end" }.Where(canvas.GetBool).Append(pausePanel.activeSelf ? "pause" : null).Where(p => p != null);
+        var panels = new[] { "menu", "hud", "end" }.Where(canvas.GetBool).Concat(pausePanel.activeSelf ? new[] { "pause" } : new string[0]);
         var p = player.transform.position;
         return FormattableString.Invariant($"[{string.Join(" ", panels)}] hud {score.text} best {Shown(best)}")
             + FormattableString.Invariant($" | end {endTitle.text} {endScore.text} best {Shown(endBest)} | menu best {Shown(menuBest)}")

@@ -63,10 +63,15 @@ namespace UnityEngine
         }
 
         readonly List<Particle> _particles = new List<Particle>();
-        public bool isPlaying { get; private set; }
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        // Nothing is drawn, so playing shows nothing.
+        public void Play()
+        {
+        }
+
+        public void Stop()
+        {
+        }
 
         public void Emit(int count)
         {

@@ -63,8 +63,7 @@ namespace UnityEngine
 
     public enum Space
     {
-        World,
-        Self
+        World
     }
 
     public static class Mathf
@@ -77,9 +76,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random _random = new System.Random();
+        static readonly System.Random _random = new System.Random();
 
-        public static void InitState(int seed) => _random = new System.Random(seed);
         // The top is excluded; equal bounds give that bound.
         public static int Range(int min, int max) => _random.Next(min, max);
         public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);

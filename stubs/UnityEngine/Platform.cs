@@ -16,8 +16,7 @@ namespace UnityEngine
         Began,
         Moved,
         Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch
@@ -63,11 +62,11 @@ namespace UnityEngine
     // Kept in a plain file in the working folder, so the values survive a restart.
     public static class PlayerPrefs
     {
-        public static string path = "PlayerPrefs.txt";
+        const string Path = "PlayerPrefs.txt";
         static Dictionary<string, int> _values;
 
-        static Dictionary<string, int> Values => _values ??= File.Exists(path)
-            ? File.ReadAllLines(path).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))
+        static Dictionary<string, int> Values => _values ??= File.Exists(Path)
+            ? File.ReadAllLines(Path).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))
             : new Dictionary<string, int>();
 
         public static int GetInt(string key) => Values.TryGetValue(key, out int v) ? v : 0;
@@ -84,6 +83,6 @@ namespace UnityEngine
             Save();
         }
 
-        static void Save() => File.WriteAllLines(path, Values.Select(p => p.Key + "=" + p.Value));
+        static void Save() => File.WriteAllLines(Path, Values.Select(p => p.Key + "=" + p.Value));
     }
 }

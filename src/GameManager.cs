@@ -344,6 +344,8 @@ public class GameManager : MonoBehaviour {
             Pause();
         player.Init();
         StopAllCoroutines();
+        // Ends a tutorial cut short, so the next round spawns its opening waves.
+        inTuto = false;
         CleanAllObjects();
         _canvasAnimator.SetBool("hud", false);
         _canvasAnimator.SetBool("end", false);

@@ -452,9 +452,9 @@ public class GameManager : MonoBehaviour {
             // Opening waves are shifted by a tenth of a screen height, as converted by the camera,
             // so the field isn't empty at start.
             Vector3 downToOffScreen = Vector3.down * Screen.height * 0.1f;
-            Vector3 upVector = _cam.ScreenToWorldPoint(downToOffScreen);
-            upVector.x = upVector.z = 0;
-            go.transform.position += upVector;
+            Vector3 downVector = _cam.ScreenToWorldPoint(downToOffScreen);
+            downVector.x = downVector.z = 0;
+            go.transform.position += downVector;
         }
         var dot = go.GetComponent<Dot>();
         dot.SetVirusScale(0);

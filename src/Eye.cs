@@ -11,6 +11,6 @@ public class Eye : MonoBehaviour {
         if (_followPlayer == true)
             transform.LookAt(GameManager.instance.player.transform.position);
         else if (GameManager.instance.lastBombSpawned != null)
-            transform.LookAt(GameManager.instance.lastBombSpawned.transform.position);
+            transform.LookAt(GameManager.instance.lastBombSpawned.position);
     }
 }

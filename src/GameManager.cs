@@ -463,7 +463,7 @@ public class GameManager : MonoBehaviour {
             // The first two dots of every wave are always one giver and one taker; the rest are
             // random.
             if (index == 0 || index == 1)
-                dot.IsGiver = index == 0 ? true : false;
+                dot.IsGiver = index == 0;
             else
                 dot.IsGiver = !DotIsTaker;
         }

@@ -211,7 +211,7 @@ public class Player : MonoBehaviour
                 }
 
                 _animator.SetBool("changing", true);
-                _animator.SetBool("grow", scaleDelta > 0 ? true : false);
+                _animator.SetBool("grow", scaleDelta > 0);
 
             }
             else
